@@ -8,7 +8,7 @@ using DALTALIX.SecureImpl;
 using LFS;
 using LFS.Structs;
 using KBK;
-using KBK.KBKRead;
+using static KBK.KBKRead;
 
 namespace CallaVan
 {
