@@ -216,7 +216,7 @@ namespace CallaVan {
                 return;
             }
 
-            if (Func == CopyMgr.ProgressFunctions.Start) {
+            if (Func == CopyMgr.ProgressFunctions.Begin) {
                 Arrow = " >-- ";
                 // Arrow style by copy type: " --- " for decrypt, " --> " for encrypt, and " >-- "
                 // for any other type.

@@ -51,7 +51,7 @@ namespace LFS.Structs
 	/// HintLength gives how many of them are used.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
-	public struct DPS_PASSWORD_GLOB  // 232 bytes
+	public class DPS_PASSWORD_GLOB  // 232 bytes
 	{
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
 		public byte[] InitVector;
