@@ -79,3 +79,14 @@ namespace DALTALIX
 		}
 	}
 }
+
+namespace DALTALIX
+{
+	/// <summary>
+	/// Status values returned by the secure implementation.
+	/// </summary>
+	public static class DALTALIXStatus
+	{
+		public const uint ZESM_STATUS_OK = Error.S_OK;
+	}
+}

@@ -44,7 +44,7 @@ namespace DALTALIX.Auth
             for (int x = 0; x < tokens.Length; x++)
             {
                 byte[] binToken = tokens[x].ToByteArray();
-                RawGUID rawToken = (RawGUID)AuthBase.RawDataToObject(binToken, typeof(RawGUID));
+                RawGUID rawToken = (RawGUID)LFS.Raw.RawDeserialize(binToken, 0, typeof(RawGUID));
 
                 hash += rawToken.Data1;
                 hash += rawToken.Data2;

@@ -3922,7 +3922,7 @@ namespace DALTALIX.SecureImpl
             for (int i = 0; i < UUID_CNT; ++i)
             {
                 DALTALIX.Primitives.Conversion.IntPtrToBytes(GuidPtr, SHA1_BLOCK_BYTES, i * 16, 16, buffer);
-                g = (RawGUID)DALTALIX.Primitives.Conversion.RawDataToObject(buffer, typeof(RawGUID));
+                g = (RawGUID)LFS.Raw.RawDeserialize(buffer, 0, typeof(RawGUID));
 
                 Hash += g.Data1;
                 Hash += g.Data2;
