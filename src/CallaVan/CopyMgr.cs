@@ -108,6 +108,8 @@ namespace CallaVan
     private static bool InternalShowResults;
     private static ShowResultsDelegate InternalShowResultsHandler;
     private static int DirectoryPrefixLength;
+    private static CopyTypes RequestedCopyType;
+    private static bool RequestedShowProgress;
 
     // Exports
     public static CopyTypes InternalCopyType;
@@ -239,6 +241,8 @@ namespace CallaVan
 
     private static CopyStatus CopyFile(string SourceFile, string Destination, bool DeleteSource, out string DestinationFile)
     {
+      InternalCopyType = RequestedCopyType;
+      InternalShowProgress = RequestedShowProgress;
       // The outer test reads as (trailing backslash AND non-empty) OR existing directory; when it
       // holds, the destination names a folder and the source's path below DirectoryPrefixLength is
       // appended to it.
@@ -286,7 +290,7 @@ namespace CallaVan
         {
           if (InternalDecryptOption != DecryptOptions.CopyOrDecryptFiles)
           {
-            StatusString = ResultsStrings.FileAlreadyEncrypted;
+            StatusString = ResultsStrings.FileNotEncrypted;
             LfsFileReader.Close();
             return CopyStatus.Skip;
           }
@@ -621,9 +625,7 @@ namespace CallaVan
 
       try
       {
-        // OpenOrCreate does not truncate; a longer existing destination could keep trailing bytes
-        // past the newly written data.
-        FileStream OutputFileStream = new FileStream(DestinationFile, FileMode.OpenOrCreate, FileAccess.Write);
+        FileStream OutputFileStream = new FileStream(DestinationFile, FileMode.Create, FileAccess.Write);
         Copier.PlainFileWriter = new BinaryWriter(OutputFileStream);
       }
       catch (Exception e)
@@ -1128,11 +1130,13 @@ namespace CallaVan
     {
       // Set internal data
       InternalCopyType = CopyType;
+      RequestedCopyType = CopyType;
       InternalDecryptOption = DecryptOptions;
       InternalPasswordEntryHandler = PasswordEntryHandler;
       InternalOverwriteOpts = OverwriteOpts;
       InternalOverwritePromptHandler = OverwritePromptHandler;
       InternalShowProgress = ShowProgress;
+      RequestedShowProgress = ShowProgress;
       InternalShowProgressHandler = ShowProgressHandler;
       InternalShowResults = ShowResults;
       InternalShowResultsHandler = ShowResultsHandler;
@@ -1176,7 +1180,7 @@ namespace CallaVan
 
           // For a single file the prefix ends at its last separator, so only the file name is
           // appended to a folder destination.
-          DirectoryPrefixLength = Source.LastIndexOf('\\');
+          DirectoryPrefixLength = Source.LastIndexOf(Path.DirectorySeparatorChar);
           if (DirectoryPrefixLength < 0)
           {
             throw new ArgumentOutOfRangeException();
