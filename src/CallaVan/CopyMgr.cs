@@ -166,7 +166,7 @@ namespace CallaVan
     {
       // Creates only the parent directories; an index of 0 or 1 (a bare or drive-relative name)
       // creates nothing.
-      int endpath = Dest.LastIndexOf(Path.DirectorySeparatorChar);
+      int endpath = Dest.LastIndexOfAny(new char[] { Path.DirectorySeparatorChar, '\x5C' });
       if (endpath > 1)
       {
         string path = Dest.Substring(0, endpath);
