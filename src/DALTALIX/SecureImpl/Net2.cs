@@ -531,7 +531,7 @@ namespace DALTALIX.SecureImpl
             HashAlgorithm HashAlg = HashAlgTable[0];
             try
             {
-                HashAlg.ComputeHash(Data);
+                HashAlg.TransformBlock(Data, 0, Data.Length, null, 0);
             }
             catch (Exception e)
             {
@@ -553,7 +553,7 @@ namespace DALTALIX.SecureImpl
             HashAlgTable[0] = null;
             try
             {
-                Hash = new byte[HashAlg.HashSize];
+                HashAlg.TransformFinalBlock(new byte[0], 0, 0);
                 Hash = HashAlg.Hash;
                 HashAlg.Clear();
             }
