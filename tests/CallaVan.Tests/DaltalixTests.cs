@@ -114,6 +114,7 @@ namespace CallaVan.Tests
         public void EncryptsToTheShippedPublicKey()
         {
             string PrivateKey = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Public_Key.private.txt"));
+            Assert.StartsWith("30820122", Secure.PublicKey());
             string Source = WriteFile("plain.txt", "to the shipped key");
             Assert.Equal(0u, Crypto.Encrypt("pw", true, Source, PathOf("out.enc")));
             Assert.Equal(0u, Crypto.Decrypt(null, PathOf("out.enc"), PrivateKey, PathOf("out.txt")));
