@@ -200,6 +200,23 @@ namespace CallaVan.Tests
         }
 
         [Fact]
+        public void OldPasswordGlobTypeDecrypts()
+        {
+            SetEncryptionWithOldPasswordGlob(true);
+            byte[] A = Write("a.txt", "the hash is stored as is");
+            Run("a.txt", "a.lfs", CopyTypes.Encrypt);
+            LFSFile Reader = new LFSFile();
+            Assert.Equal(0u, Reader.Open(P("a.lfs")));
+            Assert.Equal(Const.STREAM_GLOB_TYPE_PASSWORD, Reader.PasswordGlobType);
+            Reader.Close();
+
+            NewSession();
+            Assert.Equal(CopyStatus.Copied, Run("a.lfs", "a.out", CopyTypes.Decrypt));
+            Assert.Equal(A, Read("a.out"));
+            Assert.Equal(new[] { null, "the usual" }, Hints);
+        }
+
+        [Fact]
         public void DecryptMixedFolderCopiesPlainAndDecryptsEncrypted()
         {
             // The plain file (in the subfolder) comes before the encrypted ones
