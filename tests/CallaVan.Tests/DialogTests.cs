@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -13,7 +12,9 @@ namespace CallaVan.Tests
 {
     /// <summary>
     /// Each dialog is shown modally on an STA thread (under xvfb in CI) and driven by clicks from
-    /// its Shown event, as a user would.
+    /// its Shown event, as a user would. What MainFormTests drives through the main window
+    /// (About, Language pick and Cancel, the password button's Cancel, overwrite Yes) is not
+    /// repeated here.
     /// </summary>
     [Collection("Forms")]
     public class DialogTests
@@ -49,16 +50,8 @@ namespace CallaVan.Tests
 
         static void Click(Form f, string Name) { Get<Button>(f, Name).PerformClick(); }
 
-        // AboutBox and LanguageForm read the GUI language from the program's main form.
-        static void SetMainForm(string GuiLanguage)
-        {
-            MainForm m = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
-            m.GuiLanguage = GuiLanguage;
-            CallaVanProg.AppMainForm = m;
-        }
-
         [Fact]
-        public void EncryptionPassword_OkDisabledWhileEmpty_OkStores_CancelKeeps()
+        public void EncryptionPassword_OkDisabledWhileEmpty_OkStores()
         {
             Sta(() => {
                 Show(new EncryptionPasswordForm("", "", false), f => {
@@ -71,16 +64,6 @@ namespace CallaVan.Tests
                 Assert.Equal("secret", EncryptionPasswordForm.Password);
                 Assert.Equal("the usual", EncryptionPasswordForm.Hint);
                 Assert.Equal(CopyMgr.CopyStatus.OK, EncryptionPasswordForm.Status);
-
-                // Opened again from the password button, it shows what is set; Cancel keeps it.
-                Show(new EncryptionPasswordForm("secret", "the usual", false), f => {
-                    Assert.Equal("secret", Get<TextBox>(f, "PasswordTextBox").Text);
-                    Assert.Equal("the usual", Get<TextBox>(f, "HintTextBox").Text);
-                    Get<TextBox>(f, "PasswordTextBox").Text = "other";
-                    Click(f, "_CancelButton");
-                });
-                Assert.Equal("secret", EncryptionPasswordForm.Password);
-                Assert.Equal("the usual", EncryptionPasswordForm.Hint);
             });
         }
 
@@ -155,47 +138,41 @@ namespace CallaVan.Tests
         }
 
         [Fact]
-        public void ExistingDialogs_OpenWithTheirResourcesAndAnswer()
+        public void LanguageForm_ChecksTheCurrentLanguageAndOkGivesItsCodeBack()
+        {
+            // Load and OK must use the same codes, or the current language shows as English.
+            Sta(() => {
+                using (MainForm m = new MainForm()) {
+                    CallaVanProg.AppMainForm = m;
+                    foreach (string Code in new[] { "en", "de", "es", "fr", "it", "pt-BR", "ja", "zh-CHS", "zh-CHT" }) {
+                        m.GuiLanguage = Code;
+                        m.NewLanguage = null;
+                        Show(new LanguageForm(), f => Click(f, "OkButton"));
+                        Assert.Equal(Code, m.NewLanguage);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void DecryptionPasswordWithoutHint_SkipOverwriteForAllLaterFiles()
         {
             Sta(() => {
-                SetMainForm("en");
-                Show(new AboutBox(), f => {
-                    Assert.Equal("About CallaVan", f.Text);
-                    Assert.Equal("CallaVan", Get<Label>(f, "LabelProductName").Text);
-                    Assert.Equal(String.Format(UIStrings.Version1Arg, "1.0.0.0"), Get<Label>(f, "LabelVersion").Text);
-                    Click(f, "OkButton");
-                });
-
-                // Language: the current one is checked; picking another records it, Cancel
-                // keeps the current one.
-                CallaVanProg.AppMainForm.NewLanguage = "en";
-                Show(new LanguageForm(), f => {
-                    Assert.True(Get<RadioButton>(f, "EnglishRadioButton").Checked);
-                    Get<RadioButton>(f, "FrenchRadioButton").Checked = true;
-                    Click(f, "_CancelButton");
-                });
-                Assert.Equal("en", CallaVanProg.AppMainForm.NewLanguage);
-                Show(new LanguageForm(), f => {
-                    Get<RadioButton>(f, "FrenchRadioButton").Checked = true;
-                    Click(f, "OkButton");
-                });
-                Assert.Equal("fr", CallaVanProg.AppMainForm.NewLanguage);
-
+                DecryptionPasswordForm.Status = CopyMgr.CopyStatus.OK;
                 Show(new DecryptionPasswordForm("protected.txt", ""), f => {
                     Assert.Equal(UIStrings.NoHint, Get<TextBox>(f, "HintTextBox").Text);
-                    Get<TextBox>(f, "PasswordTextBox").Text = "pw";
-                    Click(f, "OkButton");
+                    Assert.False(Get<Button>(f, "OkButton").Enabled);
+                    Click(f, "SkipFileButton");
                 });
-                Assert.Equal("pw", DecryptionPasswordForm.Password);
-                Assert.Equal(CopyMgr.CopyStatus.OK, DecryptionPasswordForm.Status);
+                Assert.Equal(CopyMgr.CopyStatus.Skip, DecryptionPasswordForm.Status);
+                Assert.Equal(ResultsStrings.SkippedByUser, CopyMgr.StatusString);
 
                 OverwriteForm o = new OverwriteForm("Replace it?");
                 Show(o, f => {
-                    Assert.Equal("Replace it?", Get<Label>(f, "OverwriteLabel").Text);
                     Get<CheckBox>(f, "ApplyToFutureCopiesCheckBox").Checked = true;
-                    Click(f, "YesButton");
+                    Click(f, "NoButton");
                 });
-                Assert.Equal(CopyMgr.CopyStatus.Copied, o.Result);
+                Assert.Equal(CopyMgr.CopyStatus.Skip, o.Result);
                 Assert.True(o.ApplyToFutureCopies);
             });
         }
