@@ -209,6 +209,7 @@ namespace CallaVan
         CopyStatus Status = InternalOverwritePromptHandler((Destination), out ApplyToSubsequent);
         if (Status == CopyStatus.Abort)
         {
+          StatusString = ResultsStrings.OperationCancelled;
           return CopyStatus.Abort;
         }
         else if (Status == CopyStatus.Skip)
@@ -218,6 +219,7 @@ namespace CallaVan
             // Apply to subsequent overwrite decisions
             InternalOverwriteOpts = OverwriteFlags.AlwaysSkip;
           }
+          StatusString = ResultsStrings.SkippedByUser;
           return CopyStatus.Skip;
         }
         else
@@ -357,6 +359,7 @@ namespace CallaVan
       CopyStatus IWDFResult = CanWriteDestinationFile(DestinationFile);
       if (IWDFResult != CopyStatus.OK)
       {
+        LfsFileReader.Close();
         return IWDFResult;
       }
 
@@ -428,6 +431,7 @@ namespace CallaVan
               if (LfsFileReader.PasswordGlob == null)
               {
                 StatusString = ResultsStrings.NoMatchingKeyOrPassword;
+                LfsFileReader.Close();
                 return CopyStatus.Skip;
               }
               else
@@ -569,6 +573,7 @@ namespace CallaVan
       CopyStatus CPResult = CreatePathElements(DestinationFile);
       if (CPResult != CopyStatus.OK)
       {
+        LfsFileReader.Close();
         return CPResult;
       }
 
@@ -613,6 +618,7 @@ namespace CallaVan
         if (InternalCopyType == CopyTypes.Copy)
         {
           Copier.StatusString = ResultsStrings.CannotCopyFileOverItself;
+          Copier.PlainFileReader.Close();
           return CopyStatus.Error;
         }
         // Encrypting or decrypting in place writes to "<name>.new" and swaps files afterwards,
@@ -632,6 +638,14 @@ namespace CallaVan
       {
         Copier.StatusString = ResultsStrings.FileNotOpened;
         Copier.StatusString += e.ToString();
+        if (InternalCopyType == CopyTypes.Decrypt)
+        {
+          LfsFileReader.Close();
+        }
+        else
+        {
+          Copier.PlainFileReader.Close();
+        }
         return CopyStatus.Error;
       }
 

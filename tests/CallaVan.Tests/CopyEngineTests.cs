@@ -319,6 +319,28 @@ namespace CallaVan.Tests
         }
 
         [Fact]
+        public void OverwritePromptAnsweredNoIsReportedAsSkippedByUser()
+        {
+            Write("a.txt", "new");
+            byte[] Old = Write("b.txt", "old");
+            StatusString = null;
+            OverwriteAnswers.Enqueue(Tuple.Create(CopyStatus.Skip, false));
+            Run("a.txt", "b.txt", CopyTypes.Copy, Overwrite: OverwriteFlags.Prompt);
+            Assert.Contains(ResultsStrings.SkippedByUser, Assert.Single(Results));
+            Assert.Equal(Old, Read("b.txt"));
+        }
+
+        [Fact]
+        public void ContainerSkippedBeforeItsCopyIsClosed()
+        {
+            Write("a.txt", "x");
+            Run("a.txt", "a.lfs", CopyTypes.Encrypt);
+            Write("out.txt", "existing");
+            Assert.Equal(CopyStatus.Error, Run("a.lfs", "out.txt", CopyTypes.Decrypt, Overwrite: OverwriteFlags.AlwaysSkip));
+            new FileStream(P("a.lfs"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+        }
+
+        [Fact]
         public void DeleteOriginalAndEncryptDecryptInPlace()
         {
             byte[] A = Write("a.txt", "delete me after");

@@ -118,6 +118,13 @@ namespace CallaVan.Tests
         }
 
         [Fact]
+        public void HelpFileShipsBesideTheProgram()
+        {
+            string Help = Path.Combine(Path.GetDirectoryName(new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath), "CallaVan.chm");
+            Assert.Equal("ITSF", new string(File.ReadAllBytes(Help).Take(4).Select(b => (char)b).ToArray()));
+        }
+
+        [Fact]
         public void OptionsMenuSteersTheCopyAndLanguageAndAboutAnswer()
         {
             string Source = Put("a.txt", "new"), Old = Put("out/a.txt", "old"), Out = Path.GetDirectoryName(Old);
