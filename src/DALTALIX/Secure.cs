@@ -90,6 +90,7 @@ namespace DALTALIX
             byte[] Array,
             byte[] Data)
         {
+            Validate();
             return secureInterface.BufferStreamEncryption(Array, Data);
         }
 
@@ -608,7 +609,7 @@ namespace DALTALIX
 
         public static uint Init(out string message)
         {
-            return Init(LOAD_DOT_NET, out message);
+            return Init(LOAD_DOT_NET2, out message);
         }
 
 		/// <summary>

@@ -42,6 +42,7 @@ namespace KBK
             }
             catch
             {
+                DaltalixKeyFile.Close();
                 Status = 2;
                 return null;
             }

@@ -184,11 +184,11 @@ namespace CallaVan.Tests
         [Fact]
         public void SecureStaysBehindModuleAuthentication()
         {
-            Assert.Throws<InvalidOperationException>(() => CommonModule.Instance.IsAuthenticated());
-            Assert.Throws<InvalidOperationException>(() => Secure.Init(Secure.LOAD_DOT_NET2, out string _));
+            Assert.False(CommonModule.Instance.IsAuthenticated());
+            Assert.Throws<ArgumentException>(() => Secure.Init(Secure.LOAD_DOT_NET2, out string _));
             Authenticate Wrong = (Guid[] Input, out uint Hash) => { Hash = 12345; };
-            Assert.Throws<InvalidOperationException>(() => CommonModule.Instance.Load(Wrong));
-            Assert.Throws<InvalidOperationException>(() => CommonModule.Instance.IsAuthenticated());
+            Assert.False(CommonModule.Instance.Load(Wrong));
+            Assert.False(CommonModule.Instance.IsAuthenticated());
         }
     }
 }

@@ -34,7 +34,7 @@ namespace DALTALIX.Auth
         /// </summary>
         public bool IsAuthenticated()
         {
-            return g_authToken.IsValid(true);
+            return g_authToken.IsValid(false);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace DALTALIX.Auth
                                               new Package(this.Package),
                                               new Munge(this.Munge));
 
-            if (!g_authToken.IsValid(true))
+            if (!g_authToken.IsValid(false))
                 return false;
             return true;
         }

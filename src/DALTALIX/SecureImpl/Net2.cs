@@ -1461,7 +1461,7 @@ namespace DALTALIX.SecureImpl
             if (Size < (2 * AES_BLOCK_BYTES) || (Size % AES_BLOCK_BYTES) != 0)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "DecryptAndDecompressBlock: invalid input buffer size");
-                LastError = STATUS_RNG_FAILED;
+                LastError = STATUS_INVALID_ARG;
                 return null;
             }
             byte[] DecryptedBuf = null;
@@ -2154,7 +2154,15 @@ namespace DALTALIX.SecureImpl
         private static byte[] ReadFromEncryptedFile(string File)
         {
             byte[] Hex = Read8BitStringFromFile(File);
+            if (Hex == null)
+            {
+                return null;
+            }
             byte[] Encrypted = Hex8ToBinary(Hex);
+            if (Encrypted == null)
+            {
+                return null;
+            }
             byte[] Decrypted = MakeKeyAndDecryptData(InternalEncryptionPassword, Encrypted);
             if (Decrypted == null)
             {
@@ -3092,10 +3100,16 @@ namespace DALTALIX.SecureImpl
         {
             Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent, String.Format(
                 "Begin DecryptWithPrivateKey(...)"));
+            if (CipherText.Length < 16)
+            {
+                Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "DecryptWithPrivateKey: bad encrypted data stream header");
+                ClearText = null;
+                return STATUS_DECRYPT_FAILED;
+            }
             UInt32 Version = (UInt32)BytesToInt32(CipherText, 0);
             int KeyCount = BytesToInt32(CipherText, 4);
             int DataCount = BytesToInt32(CipherText, 8);
-            if (Version != RSA_CRYPT_VERSION_1 || 16 + KeyCount + DataCount != CipherText.Length)
+            if (Version != RSA_CRYPT_VERSION_1 || KeyCount < 0 || DataCount < 0 || 16 + KeyCount + DataCount != CipherText.Length)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "DecryptWithPrivateKey: bad encrypted data stream header");
                 ClearText = null;
@@ -3537,6 +3551,10 @@ namespace DALTALIX.SecureImpl
             {
                 LastError = STATUS_FILE_WRITE_FAILED;
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "EncryptBufferToFile: write failed - ", e);
+                if (OutputStream == null)
+                {
+                    try { DestinationWriter.Close(); } catch { }
+                }
                 return false;
             }
             return true;
@@ -3559,6 +3577,7 @@ namespace DALTALIX.SecureImpl
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "Write: missing password");
                 throw new ArgumentException("null or empty argument");
             }
+            System.IO.FileStream FileWriter = null;
             try
             {
                 byte[] Unicode = GetUnicodeBytePairs(Text, true);
@@ -3574,7 +3593,7 @@ namespace DALTALIX.SecureImpl
                     Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "Write: MakeKeyAndEncryptData failed");
                     return LastError;
                 }
-                var FileWriter = new System.IO.FileStream(File, System.IO.FileMode.Create);
+                FileWriter = new System.IO.FileStream(File, System.IO.FileMode.Create);
                 BinaryWriter Writer = new BinaryWriter(FileWriter);
                 Writer.Write(Encrypted);
                 Writer.Close();
@@ -3582,6 +3601,10 @@ namespace DALTALIX.SecureImpl
             catch (Exception e)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "Write: write failed - ", e);
+                if (FileWriter != null)
+                {
+                    try { FileWriter.Close(); } catch { }
+                }
                 return STATUS_WRITE_FAILED;
             }
             return DALTALIXStatus.ZESM_STATUS_OK;
@@ -3742,7 +3765,7 @@ namespace DALTALIX.SecureImpl
         public UInt32 WriteEncrypted(bool FirstBlock, string Password, bool WrapPassword, string DestFileName, string PublicKey, string Text)
         {
             byte[] Unicode;
-            if (Text[0] != UNICODE_BOM)
+            if (Text.Length == 0 || Text[0] != UNICODE_BOM)
             {
                 Unicode = GetUnicodeBytePairs(Text, true);
             }
