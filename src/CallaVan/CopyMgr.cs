@@ -507,10 +507,10 @@ namespace CallaVan
             // its decrypted stream key is used with no prompt.
             for (i = 0; i < DecryptionPasswordList.Count; i++)
             {
-              // The status is not checked here; a failed derivation leaves ComparisonHash null.
+              // A failed derivation leaves ComparisonHash null, so only a zero status is compared.
               Status = GetComparisonHashAndStreamKey(LfsFileReader.PasswordGlobType, DecryptionPasswordList[i].Key, PasswordGlob.InitVector, PasswordGlob.Hash, PasswordGlob.StreamKeyBytes, out ComparisonHash, out CandidateKey);
               
-              if (CompareByteArrays(DecryptionPasswordList[i].Hash, ComparisonHash))
+              if (Status == 0 && CompareByteArrays(DecryptionPasswordList[i].Hash, ComparisonHash))
               {
                 // Matching password was previously entered
                 Copier.DecryptionStreamKey = CandidateKey;
@@ -540,7 +540,7 @@ namespace CallaVan
               i = DecryptionPasswordList.Count - 1;
               Status = GetComparisonHashAndStreamKey(LfsFileReader.PasswordGlobType, DecryptionPasswordList[i].Key, PasswordGlob.InitVector, PasswordGlob.Hash, PasswordGlob.StreamKeyBytes, out byte[] NewComparisonHash, out byte[] NewCandidateKey);
             
-              if (CompareByteArrays(DecryptionPasswordList[i].Hash, NewComparisonHash))
+              if (Status == 0 && CompareByteArrays(DecryptionPasswordList[i].Hash, NewComparisonHash))
               {
                 // Matching password was previously entered
                 Copier.DecryptionStreamKey = NewCandidateKey;
@@ -787,9 +787,9 @@ namespace CallaVan
       }
 
       // Tidy up
-      if ((!CopyingOverItself) && (CopyResult != CopyStatus.Copied))
+      if (CopyResult != CopyStatus.Copied)
       {
-        // If not already copied
+        // If not already copied; in place this is the ".new" file
         File.Delete(DestinationFile);
       }
       if (DeleteSource && (CopyResult == CopyStatus.Copied))
@@ -1162,16 +1162,16 @@ namespace CallaVan
         // specification, but will not traverse through it
         DirectoryInfo DirectoryInformation = new DirectoryInfo(Source);
         // Prefix handling: "C:" or "C:\" gives length 2 after the -1, so the path after the drive
-        // is kept in the destination; a longer name ending in '\' moves past that separator.
+        // is kept in the destination; a longer name ending in '\' steps back onto that separator.
         DirectoryPrefixLength = DirectoryInformation.FullName.Length;
 
         // Tidy up ambiguous directory name prefix specifications
         // "c:" and "c:\", but "c:\file"
         if (DirectoryInformation.FullName.Length > 3)
         {
-          if (DirectoryInformation.FullName[DirectoryInformation.FullName.Length - 1] == '\x5C')
+          if (DirectoryInformation.FullName[DirectoryInformation.FullName.Length - 1] == Path.DirectorySeparatorChar)
           {
-            DirectoryPrefixLength += 1;
+            DirectoryPrefixLength -= 1;
           }
         }
         else

@@ -75,7 +75,10 @@ namespace CallaVan
                     }
                     NextOffset += 4096;
                 }
-
+                // A cancel inside the chunk leaves it partly decrypted, so it is not written
+                if (CopyMgr.CancelStatus != CopyMgr.CopyStatus.OK) {
+                    break;
+                }
 
                 try {
                     int Count = COPY_BUFFER_SIZE;

@@ -343,7 +343,7 @@ namespace CallaVan {
                 EncryptFilesRadioButton.Checked = DecryptFilesRadioButton.Checked;
                 EncryptFoldersRadioButton.Checked = DecryptFoldersRadioButton.Checked;
                 EncryptSubdirectoriesCheckBox.Checked = DecryptSubdirectoriesCheckBox.Checked;
-                DecryptSubdirectoriesCheckBox.Enabled = DecryptSubdirectoriesCheckBox.Enabled;
+                EncryptSubdirectoriesCheckBox.Enabled = DecryptSubdirectoriesCheckBox.Enabled;
                 CopyAllFilesToolStripMenuItem.Enabled = false;
                 CopyEncryptedFilesOnlyToolStripMenuItem.Enabled = false;
             }
@@ -762,9 +762,12 @@ namespace CallaVan {
 
             String Help = "";
             if (String.Compare(GuiLanguage, "en", true) != 0) {
-                // This builds a name such as "CallaVan.de.chm" in the executable's directory, for
-                // any language other than English.
-                Help = Path + "CallaVan." + GuiLanguage.ToString() + ".chm";
+                // As at load: "de\CallaVan.chm" in the executable's directory for German, falling
+                // back to the default help file when that does not exist.
+                Help = Path + GuiLanguage.ToString() + @"\CallaVan.chm";
+                if (!File.Exists(Help)) {
+                    Help = Path + "CallaVan.chm";
+                }
             } else {
                 Help = Path + "CallaVan.chm";
             }

@@ -124,6 +124,10 @@ namespace CallaVan.Tests
             }
             Assert.NotEqual(A, Read("one.lfs").Skip(Read("one.lfs").Length - A.Length));
             Assert.NotEqual(B, Read("enc/sub/b.bin").Skip(Read("enc/sub/b.bin").Length - B.Length));
+
+            // A folder named with a trailing separator keeps the whole relative names
+            Assert.Equal(CopyStatus.Copied, Run("src" + Path.DirectorySeparatorChar, "enc2", CopyTypes.Encrypt));
+            Assert.Equal(0u, OpenStatus("enc2/sub/b.bin"));
         }
 
         [Fact]

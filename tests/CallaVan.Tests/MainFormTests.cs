@@ -163,7 +163,13 @@ namespace CallaVan.Tests
                 Assert.Equal("de", Thread.CurrentThread.CurrentUICulture.Name);
                 Assert.False(F.Visible);
                 // The program then builds the window again under the new culture.
-                using (MainForm Again = new MainForm()) Assert.Equal("Decrypt", Get<TabControl>(Again, "EncryptDecryptTabControl").TabPages[0].Text);
+                using (MainForm Again = new MainForm()) {
+                    Assert.Equal("Decrypt", Get<TabControl>(Again, "EncryptDecryptTabControl").TabPages[0].Text);
+                    // With no German help file, View help falls back to the default one, as the load does
+                    Again.Show();
+                    Menu(Again, "ViewHelpToolStripMenuItem");
+                    Assert.Equal("CallaVan.chm", Path.GetFileName(Get<HelpProvider>(Again, "HelpProvider").HelpNamespace));
+                }
             });
             CallaVanProg.Rerun = false;
             CopyMgr.FilesCopied = CopyMgr.FilesSkipped = 0;
