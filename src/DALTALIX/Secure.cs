@@ -192,6 +192,7 @@ namespace DALTALIX
             byte[] Buffer,
             out byte[] Hash)
         {
+            Validate();
             return secureInterface.GetBufferHash(Buffer, out Hash);
         }
 
@@ -201,6 +202,7 @@ namespace DALTALIX
 			int    Len,
 			out byte[] Hash)
 		{
+			Validate();
 			return secureInterface.GetBufferHash(Buffer, Offset, Len, out Hash);
 		}
 
@@ -212,6 +214,7 @@ namespace DALTALIX
 			byte[] Buffer,
 			out byte[] Hash)
 		{
+			Validate();
 			return secureInterface.GetBufferHash256(Buffer, out Hash);
 		}
 		/// <summary>
@@ -237,6 +240,7 @@ namespace DALTALIX
             IntPtr Context,
             byte[] Data)
         {
+            Validate();
             return secureInterface.UpdateHash(Hash, Context, Data);
         }
 
@@ -743,6 +747,7 @@ namespace DALTALIX
                 string PublicKey,
                 string DestFileName)
             {
+                Validate();
                 return fileInterface.Encrypt(Password, WrapPassword, SrcFileName, PublicKey, DestFileName);
             }
 
