@@ -147,7 +147,7 @@ namespace CallaVan
 
       // Glob type 3 XORs the first 16 bytes of the hash with the decrypted stream key before
       // comparing, which ties the stored hash to that key.
-      if (PasswordGlobType != 3)
+      if (PasswordGlobType != Const.STREAM_GLOB_TYPE_V2_PASSWORD)
       {
         ComparisonHash = new byte[20];
         Array.Copy(Hash, 0, ComparisonHash, 0, 20);
@@ -166,7 +166,7 @@ namespace CallaVan
     {
       // Creates only the parent directories; an index of 0 or 1 (a bare or drive-relative name)
       // creates nothing.
-      int endpath = Dest.LastIndexOfAny(new char[] { Path.DirectorySeparatorChar, '\x5C' });
+      int endpath = Dest.LastIndexOfAny(new char[] { Path.DirectorySeparatorChar, '\\' });
       if (endpath > 1)
       {
         string path = Dest.Substring(0, endpath);
@@ -206,7 +206,7 @@ namespace CallaVan
         bool ApplyToSubsequent = false;
         // The prompt's Skip answer may also set AlwaysSkip, and any other non-Abort answer means
         // overwrite.
-        CopyStatus Status = InternalOverwritePromptHandler((Destination), out ApplyToSubsequent);
+        CopyStatus Status = InternalOverwritePromptHandler(Destination, out ApplyToSubsequent);
         if (Status == CopyStatus.Abort)
         {
           StatusString = ResultsStrings.OperationCancelled;
@@ -248,7 +248,7 @@ namespace CallaVan
       // The outer test reads as (trailing backslash AND non-empty) OR existing directory; when it
       // holds, the destination names a folder and the source's path below DirectoryPrefixLength is
       // appended to it.
-      if ((Destination.Length > 0) && (Destination[Destination.Length - 1] == '\x5C') || Directory.Exists(Destination))
+      if ((Destination.Length > 0) && (Destination[Destination.Length - 1] == '\\') || Directory.Exists(Destination))
       {
         // DirectoryPrefixLength is the index of the separator ending the source root, so +1 starts
         // at the first character of the relative path; e.g. root "C:\data" (length 7) and file
@@ -256,9 +256,9 @@ namespace CallaVan
         string Filename = SourceFile.Substring(DirectoryPrefixLength + 1);
         // Adds a separator only when neither side supplies one, so "D:\out" + "a\b.pst" becomes
         // "D:\out\a\b.pst" rather than "D:\outa\b.pst".
-        if (Filename[0] != '\x5C' && Destination.Length > 1 && Destination[Destination.Length - 1] != '\x5C')
+        if (Filename[0] != '\\' && Destination.Length > 1 && Destination[Destination.Length - 1] != '\\')
         {
-          DestinationFile = Destination + '\x5C' + Filename;
+          DestinationFile = Destination + '\\' + Filename;
         }
         else
         {
@@ -280,13 +280,13 @@ namespace CallaVan
       
       // This open status means the file could not be opened as a protected file at all; it is
       // skipped rather than counted as an error.
-      if (Status == 0x800402FF)
+      if (Status == Errors.LFS_NET_EXCEPTION)
       {
         StatusString = ResultsStrings.FileNotOpened;
         LfsFileReader.Close();
         return CopyStatus.Skip;
       }
-      else if (Status == 0x80040208)
+      else if (Status == Errors.LFS_ERROR_NO_CHECKPOINT)
       {
         if (InternalCopyType == CopyTypes.Decrypt)
         {
@@ -356,11 +356,11 @@ namespace CallaVan
       { }
 
       // Check if file to copy to exists or not and possibly prompt for and act on overwrite
-      CopyStatus IWDFResult = CanWriteDestinationFile(DestinationFile);
-      if (IWDFResult != CopyStatus.OK)
+      CopyStatus CheckResult = CanWriteDestinationFile(DestinationFile);
+      if (CheckResult != CopyStatus.OK)
       {
         LfsFileReader.Close();
-        return IWDFResult;
+        return CheckResult;
       }
 
       // Check if the correct precondidions for encryption are in order
@@ -371,20 +371,20 @@ namespace CallaVan
         if ((Copier.EncryptionKeyIndex == null) && (Copier.EncryptionPassword == null))
         {
           // Get password for overall encryption
-          IWDFResult = InternalPasswordEntryHandler(SourceFile, null, true, out Copier.EncryptionPassword, out Copier.EncryptionPasswordHint);
-          if (IWDFResult != 0)
+          CheckResult = InternalPasswordEntryHandler(SourceFile, null, true, out Copier.EncryptionPassword, out Copier.EncryptionPasswordHint);
+          if (CheckResult != CopyStatus.OK)
           {
             LfsFileReader.Close();
-            return IWDFResult;
+            return CheckResult;
           }
 
           // If they want password encryption added, then also add the password
           // to the decryption list
-          IWDFResult = AddDecryptionPassword(Copier.EncryptionPassword);
-          if (IWDFResult != CopyStatus.OK)
+          CheckResult = AddDecryptionPassword(Copier.EncryptionPassword);
+          if (CheckResult != CopyStatus.OK)
           {
             LfsFileReader.Close();
-            return IWDFResult;
+            return CheckResult;
           }
         }
       }
@@ -523,17 +523,17 @@ namespace CallaVan
             {
               // File can be encrypted by a password & a password is not familiar
               string Hint = Formatting.BytePairsToString(PasswordGlob.Hint, 0, (int)PasswordGlob.HintLength);
-              IWDFResult = InternalPasswordEntryHandler(SourceFile, Hint, true, out string Password, out string NewHint);
-              if (IWDFResult != CopyStatus.OK)
+              CheckResult = InternalPasswordEntryHandler(SourceFile, Hint, true, out string Password, out string NewHint);
+              if (CheckResult != CopyStatus.OK)
               {
                 LfsFileReader.Close();
-                return(IWDFResult);
+                return(CheckResult);
               }
-              IWDFResult = AddDecryptionPassword(Password);
-              if (IWDFResult != CopyStatus.OK)
+              CheckResult = AddDecryptionPassword(Password);
+              if (CheckResult != CopyStatus.OK)
               {
                 LfsFileReader.Close();
-                return IWDFResult;
+                return CheckResult;
               }
 
               // Newly added password will be the last element in the list
@@ -659,9 +659,6 @@ namespace CallaVan
       CopyStatus CopyResult;
       if (!InternalShowProgress)
       {
-        FileInfo fileInfo;
-        fileInfo = new FileInfo(SourceFile);
-
         Copier.Copy();
         StatusString = Copier.StatusString;
         CopyResult = Copier.Status;
@@ -1002,11 +999,11 @@ namespace CallaVan
       // Sum the bytes of key and IV
       for (i = 0; i < 16; i++)
       {
-        Tally += (ulong)Key[i];
+        Tally += Key[i];
       }
       for (i = 0; i < 16; i++)
       {
-        Tally += (ulong)IV[i];
+        Tally += IV[i];
       }
 
       EncryptedStreamKey = new byte[16];
@@ -1026,11 +1023,11 @@ namespace CallaVan
       // Sum the bytes of key and IV
       for (i = 0; i < 16; i++)
       {
-        Tally += (ulong)Key[i];
+        Tally += Key[i];
       }
       for (i = 0; i < 16; i++)
       {
-        Tally += (ulong)IV[i];
+        Tally += IV[i];
       }
 
       StreamKey = new byte[16];
@@ -1181,7 +1178,7 @@ namespace CallaVan
         
         // Note that if c:\ specified for the source, then c:\temp\source-path\source-file
         // gets copied to c:\temp\dest-path\source-path\source-file.  Ditto if c: specified.
-        Status = TraverseSubdirectory(DirectoryInformation, (Destination + '\x5C'), DeleteSource, IncludeSubdirectories,
+        Status = TraverseSubdirectory(DirectoryInformation, (Destination + '\\'), DeleteSource, IncludeSubdirectories,
           (Source.Length == 2 || Source.Length == 3) && (Source[1] == ':') && ((Source.Length == 2) || (Source[2] == '\\')), false);
       }
       else

@@ -46,7 +46,7 @@ namespace CallaVan
                 byte [] Buffer;
                 uint retval = LfsFileReader.ReadDataStream(i, (UInt32)NumBytes, Size, out Buffer);
                 if (retval != 0) {
-                    Copier.StatusString = ResultsStrings.ReadFileFailed;;
+                    Copier.StatusString = ResultsStrings.ReadFileFailed;
                     Copier.Status = CopyMgr.CopyStatus.Error;
                     return;
                 }
@@ -84,8 +84,8 @@ namespace CallaVan
                     int Count = COPY_BUFFER_SIZE;
                     // The data stream can be longer than the file. Only FileSize bytes are
                     // written, so trailing bytes of the last chunk are dropped.
-                    if ((long)i + (long)Count > (long)LfsFileReader.FileSize) {
-                        Count = (int)((long)LfsFileReader.FileSize - i);
+                    if (i + Count > LfsFileReader.FileSize) {
+                        Count = (int)(LfsFileReader.FileSize - i);
                     }
                     Writer.Write(Buffer, 0, Count);
                     // Check for user cancel

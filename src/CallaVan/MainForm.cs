@@ -748,23 +748,22 @@ namespace CallaVan {
         private void ViewHelpToolStripMenuItem_Click(object sender, EventArgs e) {
             string Path;
 
-            Path = Application.ExecutablePath.ToString();
+            Path = Application.ExecutablePath;
             if (!String.IsNullOrEmpty(Path)) {
-                String FileName, Ext, Base;
+                String FileName, Ext;
                 FileName = System.IO.Path.GetFileNameWithoutExtension(Path);
                 Ext = System.IO.Path.GetExtension(Path);
-                Base = Path;
                 // Cuts the file name and extension off the executable path and keeps the directory
                 // with its trailing separator. For example, "C:\App\CallaVan.exe" becomes
                 // "C:\App\".
-                Path = Path.Substring(0, Base.Length - FileName.Length - Ext.Length);
+                Path = Path.Substring(0, Path.Length - FileName.Length - Ext.Length);
             }
 
             String Help = "";
             if (String.Compare(GuiLanguage, "en", true) != 0) {
                 // As at load: "de\CallaVan.chm" in the executable's directory for German, falling
                 // back to the default help file when that does not exist.
-                Help = Path + GuiLanguage.ToString() + @"\CallaVan.chm";
+                Help = Path + GuiLanguage + @"\CallaVan.chm";
                 if (!File.Exists(Help)) {
                     Help = Path + "CallaVan.chm";
                 }
@@ -792,13 +791,11 @@ namespace CallaVan {
         }
 
         private void DecryptFilesRadioButton_CheckedChanged(object sender, EventArgs e) {
-            DecryptFilesRadioButton.Checked = DecryptFilesRadioButton.Checked;
             // Keeps the subdirectory option usable only while Folders is the selected choice.
             DecryptSubdirectoriesCheckBox.Enabled = !DecryptFilesRadioButton.Checked;
         }
 
         private void EncryptFilesRadioButton_CheckedChanged(object sender, EventArgs e) {
-            EncryptFilesRadioButton.Checked = EncryptFilesRadioButton.Checked;
             EncryptSubdirectoriesCheckBox.Enabled = !EncryptFilesRadioButton.Checked;
         }
 

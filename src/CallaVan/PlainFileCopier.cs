@@ -21,15 +21,15 @@ namespace CallaVan
 			
 			try
 			{
-				Copier.Status = CopyMgr . CopyStatus.OK;
+				Copier.Status = CopyMgr.CopyStatus.OK;
 				// The cancel flag is reset before the loop so that a cancel left over from an
 				// earlier copy does not stop this one at once.
-				CopyMgr . CancelStatus = CopyMgr . CopyStatus.OK;
+				CopyMgr.CancelStatus = CopyMgr.CopyStatus.OK;
 				
 				// Fastest copy method with C#.
 				byte[] Buffer = new byte[COPY_BUFFER_SIZE];
 				
-				while (CopyMgr.CancelStatus == CopyMgr . CopyStatus.OK)
+				while (CopyMgr.CancelStatus == CopyMgr.CopyStatus.OK)
 				{
 					int BytesRead = Reader.Read(Buffer, 0, COPY_BUFFER_SIZE);
 					
@@ -38,7 +38,7 @@ namespace CallaVan
 					if (BytesRead == 0)
 					{
 						Copier.StatusString = ResultsStrings.CopiedTo;
-						Copier.Status = CopyMgr . CopyStatus.Copied;
+						Copier.Status = CopyMgr.CopyStatus.Copied;
 						
 						return;
 					}
@@ -50,13 +50,13 @@ namespace CallaVan
 				
 				// The loop only ends when the cancel status is no longer OK, so that value becomes
 				// the final status.
-				Copier.Status = CopyMgr . CancelStatus;
+				Copier.Status = CopyMgr.CancelStatus;
 			}
 			catch(Exception CopyException)
 			{
-				Copier.StatusString = ResultsStrings.CopyFailedTo + " - " + CopyException . ToString();
+				Copier.StatusString = ResultsStrings.CopyFailedTo + " - " + CopyException.ToString();
 				
-				Copier.Status = CopyMgr . CopyStatus.Error;
+				Copier.Status = CopyMgr.CopyStatus.Error;
 			}
 		}
 	}
