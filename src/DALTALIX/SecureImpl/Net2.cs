@@ -124,8 +124,8 @@ namespace DALTALIX.SecureImpl
             byte[] Result = new byte[S.Length * 2 + Offset];
             if (AddBOM)
             {
-                Result[0] = (byte)0xFF;
-                Result[1] = (byte)0xFE;
+                Result[0] = 0xFF;
+                Result[1] = 0xFE;
             }
             for (int n = 0; n < S.Length; n++)
             {
@@ -177,27 +177,27 @@ namespace DALTALIX.SecureImpl
         private static string BinaryToHex(byte[] Binary)
         {
             string Hex = "";
-            UInt32 Higher, Lower;
+            UInt32 LowNibble, HighNibble;
             for (int i = 0; i < Binary.Length; i++)
             {
-                Higher = Binary[i];
-                Lower = Higher >> 4;
-                Higher &= 0x0F;
-                if (Lower < 10)
+                LowNibble = Binary[i];
+                HighNibble = LowNibble >> 4;
+                LowNibble &= 0x0F;
+                if (HighNibble < 10)
                 {
-                    Hex += (char)(Lower + '0');
+                    Hex += (char)(HighNibble + '0');
                 }
                 else
                 {
-                    Hex += (char)(Lower + 'A' - 10);
+                    Hex += (char)(HighNibble + 'A' - 10);
                 }
-                if (Higher < 10)
+                if (LowNibble < 10)
                 {
-                    Hex += (char)(Higher + '0');
+                    Hex += (char)(LowNibble + '0');
                 }
                 else
                 {
-                    Hex += (char)(Higher + 'A' - 10);
+                    Hex += (char)(LowNibble + 'A' - 10);
                 }
             }
             return Hex;
@@ -206,27 +206,27 @@ namespace DALTALIX.SecureImpl
         private static byte[] BinaryToHex8(byte[] Binary)
         {
             byte[] Hex = new byte[Binary.Length * 2];
-            UInt32 Higher, Lower;
+            UInt32 LowNibble, HighNibble;
             for (int i = 0; i < Binary.Length; i++)
             {
-                Higher = Binary[i];
-                Lower = Higher >> 4;
-                Higher &= 0x0F;
-                if (Lower < 10)
+                LowNibble = Binary[i];
+                HighNibble = LowNibble >> 4;
+                LowNibble &= 0x0F;
+                if (HighNibble < 10)
                 {
-                    Hex[i * 2] = (byte)(Lower + '0');
+                    Hex[i * 2] = (byte)(HighNibble + '0');
                 }
                 else
                 {
-                    Hex[i * 2] = (byte)(Lower + 'A' - 10);
+                    Hex[i * 2] = (byte)(HighNibble + 'A' - 10);
                 }
-                if (Higher < 10)
+                if (LowNibble < 10)
                 {
-                    Hex[i * 2 + 1] = (byte)(Higher + '0');
+                    Hex[i * 2 + 1] = (byte)(LowNibble + '0');
                 }
                 else
                 {
-                    Hex[i * 2 + 1] += (byte)(Higher + 'A' - 10);
+                    Hex[i * 2 + 1] = (byte)(LowNibble + 'A' - 10);
                 }
             }
             return Hex;
@@ -239,7 +239,6 @@ namespace DALTALIX.SecureImpl
             UInt32[] Value = new UInt32[2];
             for (int n = 0; n < Hex.Length; n += 2)
             {
-                Byte = 0;
                 for (int k = 0; k < 2; k++)
                 {
                     Byte = Hex[n + k];
@@ -283,7 +282,6 @@ namespace DALTALIX.SecureImpl
             UInt32[] Value = new UInt32[2];
             for (int n = 0; n < Hex.Length; n += 2)
             {
-                Byte = 0;
                 for (int k = 0; k < 2; k++)
                 {
                     Byte = Hex[n + k];
@@ -446,11 +444,10 @@ namespace DALTALIX.SecureImpl
             Hash = null;
             try
             {
-                int Length = Buffer.Length + 32;
-                byte[] NewBuffer = new byte[Length];
+                byte[] NewBuffer = new byte[Buffer.Length + 32];
                 Array.Copy(Buffer, 0, NewBuffer, 0, Buffer.Length);
                 Array.Copy(Hash256Salt1, 0, NewBuffer, Buffer.Length, 32);
-                byte[] Hash1 = new byte[20];
+                byte[] Hash1;
                 UInt32 Status = GetBufferHash(NewBuffer, out Hash1);
                 if (Status != DALTALIXStatus.ZESM_STATUS_OK)
                 {
@@ -458,13 +455,13 @@ namespace DALTALIX.SecureImpl
                 }
                 Array.Copy(Hash256Salt2, 0, NewBuffer, 0, 32);
                 Array.Copy(Buffer, 0, NewBuffer, 32, Buffer.Length);
-                byte[] Hash2 = new byte[20];
+                byte[] Hash2;
                 Status = GetBufferHash(NewBuffer, out Hash2);
                 if (Status != DALTALIXStatus.ZESM_STATUS_OK)
                 {
                     return Status;
                 }
-                Hash = new byte[32];
+                Hash = new byte[SHA256_HASH_BYTES];
                 Array.Copy(Hash1, 0, Hash, 0, 16);
                 Array.Copy(Hash2, 0, Hash, 16, 16);
             }
@@ -487,20 +484,18 @@ namespace DALTALIX.SecureImpl
 
         public UInt32 InitHash(UInt32 HashType, out IntPtr Handle, out IntPtr Context)
         {
-            Context = new IntPtr();
+            Context = IntPtr.Zero;
             try
             {
                 if (HashType == ZESM_HASHTYPE_MD5)
                 {
-                    MD5CryptoServiceProvider Md5 = new MD5CryptoServiceProvider();
-                    HashAlgTable[0] = Md5;
+                    HashAlgTable[0] = new MD5CryptoServiceProvider();
                     Handle = new IntPtr(1);
                 }
                 else
                     if (HashType == ZESM_HASHTYPE_SHA1)
                     {
-                        SHA1CryptoServiceProvider Sha = new SHA1CryptoServiceProvider();
-                        HashAlgTable[0] = Sha;
+                        HashAlgTable[0] = new SHA1CryptoServiceProvider();
                         Handle = new IntPtr(1);
                     }
                     else
@@ -586,8 +581,7 @@ namespace DALTALIX.SecureImpl
 
         private static byte[] HashBuf256(byte[] Buffer)
         {
-            int Length = Buffer.Length + 32;
-            byte[] NewBuffer = new byte[Length];
+            byte[] NewBuffer = new byte[Buffer.Length + 32];
             Array.Copy(Buffer, NewBuffer, Buffer.Length);
             Array.Copy(Hash256Salt1, 0, NewBuffer, Buffer.Length, 32);
             byte[] Hash1 = HashBuf(NewBuffer, 0, NewBuffer.Length);
@@ -602,7 +596,7 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Result = new byte[32];
+            byte[] Result = new byte[SHA256_HASH_BYTES];
             Array.Copy(Hash1, Result, 16);
             Array.Copy(Hash2, 0, Result, 16, 16);
             return Result;
@@ -611,7 +605,7 @@ namespace DALTALIX.SecureImpl
         public UInt32 DeriveKeyAndHash(string Password, out byte[] Key, out byte[] Hash)
         {
             Service.Log.Debug(Log.LogCat.Secure, eSensitivity.privateEvent, "Begin DeriveKeyAndHash.");
-            Key = GeneratePasswordBasedKey(Password, 16);
+            Key = GeneratePasswordBasedKey(Password, AES128_KEY_BYTES);
             if (Key == null)
             {
                 Hash = null;
@@ -621,7 +615,6 @@ namespace DALTALIX.SecureImpl
             }
             byte[] Unicode;
             byte[] Hash256;
-            int BufLen;
             byte[] Buffer;
             try
             {
@@ -633,14 +626,12 @@ namespace DALTALIX.SecureImpl
                     Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "DeriveKeyAndHash: hash computation failed");
                     return LastError;
                 }
-                BufLen = SHA256_HASH_BYTES + AES128_KEY_BYTES;
-                Buffer = new byte[BufLen];
+                Buffer = new byte[SHA256_HASH_BYTES + AES128_KEY_BYTES];
                 Array.Copy(Hash256, Buffer, SHA256_HASH_BYTES);
                 Array.Copy(Key, 0, Buffer, SHA256_HASH_BYTES, AES128_KEY_BYTES);
                 Hash = HashBuf(Buffer, 0, Buffer.Length);
                 if (Hash == null)
                 {
-                    Hash = null;
                     Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "DeriveKeyAndHash: hash failed");
                     return LastError;
                 }
@@ -694,7 +685,7 @@ namespace DALTALIX.SecureImpl
             byte[] Buffer = new byte[BufLen];
             int PadSaltStart = SHA1_BLOCK_BYTES;
             int PadPwStart = SHA1_BLOCK_BYTES + SaltPadSize;
-            int SaltLengthStart = BufLen - AdditionPadSize;
+            int SaltAndPwStart = BufLen - AdditionPadSize;
 
             // Fill the first block with the purpose byte
             for (int n = 0; n < SHA1_BLOCK_BYTES; n++)
@@ -714,7 +705,7 @@ namespace DALTALIX.SecureImpl
                 Buffer[PadPwStart + n] = Password[n % Password.Length];
             }
 
-            byte[] Length = new byte[SHA1_BLOCK_BYTES];
+            byte[] HashBlock = new byte[SHA1_BLOCK_BYTES];
             int DataOffset = 0;
             byte[] Key = new byte[KeyLen];
             while (KeyLen > 0)
@@ -739,20 +730,20 @@ namespace DALTALIX.SecureImpl
                 // Spread the hash over one block and increment it
                 for (int i = 0; i < SHA1_BLOCK_BYTES; i++)
                 {
-                    Length[i] = hash[i % SHA1_HASH_BYTES];
+                    HashBlock[i] = hash[i % SHA1_HASH_BYTES];
                 }
-                UnsignedVariablePrecisionInteger BlocksSoFar = new UnsignedVariablePrecisionInteger(Length);
-                BlocksSoFar++;
+                UnsignedVariablePrecisionInteger HashBlockPlusOne = new UnsignedVariablePrecisionInteger(HashBlock);
+                HashBlockPlusOne++;
 
-                UnsignedVariablePrecisionInteger Salt1, Addition;
+                UnsignedVariablePrecisionInteger InputBlock, Addition;
                 // Add the incremented value to each block of the padded salt and password
                 // before the next iteration starts.
                 for (int i = 0; i < AdditionPadSize; i += SHA1_BLOCK_BYTES)
                 {
-                    Salt1 = new UnsignedVariablePrecisionInteger(Buffer, SaltLengthStart + i, SHA1_BLOCK_BYTES);
-                    Addition = Salt1 + BlocksSoFar;
-                    Salt1 = Addition;
-                    Salt1.Encode(Buffer, SaltLengthStart + i);
+                    InputBlock = new UnsignedVariablePrecisionInteger(Buffer, SaltAndPwStart + i, SHA1_BLOCK_BYTES);
+                    Addition = InputBlock + HashBlockPlusOne;
+                    InputBlock = Addition;
+                    InputBlock.Encode(Buffer, SaltAndPwStart + i);
                 }
 
                 int Copy = KeyLen;
@@ -904,7 +895,7 @@ namespace DALTALIX.SecureImpl
                         Array2 = EncryptWithAES256CBC(Enc, Array1, 32);
                         if (Array2 == null)
                         {
-                            return false; ;
+                            return false;
                         }
                     }
                 }
@@ -939,33 +930,33 @@ namespace DALTALIX.SecureImpl
             return DeriveKeyFromPassword(KeyMaxLen, 0xAC, Unicode, EMSMSalt, 1000);
         }
 
-        private static KeyAndDataBlock MakeKeyAndIVBlockFromBinaryArray(byte[] Array)
+        private static KeyAndDataBlock MakeKeyAndIVBlockFromBinaryArray(byte[] Data)
         {
             KeyAndDataBlock KeyAndDataBlock; 
             KeyAndDataBlock = new KeyAndDataBlock();
 
             KeyAndDataBlock.NewKey = false;
-            if (Array == null || Array.Length == 0)
+            if (Data == null || Data.Length == 0)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "MakeKeyAndIVBlockFromBinaryArray: null or empty argument");
                 throw new ArgumentException("null or empty argument");
             }
             KeyAndDataBlock.KeyAndDataBlockData = new byte[48];
-            byte[] Hash = HashBuf256(Array);
+            byte[] Hash = HashBuf256(Data);
             if (Hash == null)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "MakeKeyAndIVBlockFromBinaryArray: hash computation failed");
                 return KeyAndDataBlock;
             }
-            System.Array.Copy(Hash, KeyAndDataBlock.KeyAndDataBlockData, 32);
+            Array.Copy(Hash, KeyAndDataBlock.KeyAndDataBlockData, 32);
 
-            Hash = HashBuf(Array, 0, Array.Length);
+            Hash = HashBuf(Data, 0, Data.Length);
             if (Hash == null)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "MakeKeyAndIVBlockFromBinaryArray: hash computation failed");
                 return KeyAndDataBlock;
             }
-            System.Array.Copy(Hash, 0, KeyAndDataBlock.KeyAndDataBlockData, 32, 16);
+            Array.Copy(Hash, 0, KeyAndDataBlock.KeyAndDataBlockData, 32, 16);
 
             KeyAndDataBlock.NewKey = true;
             return KeyAndDataBlock;
@@ -1195,7 +1186,7 @@ namespace DALTALIX.SecureImpl
                 Aes.BlockSize = 128;
                 Aes.Padding = PaddingMode.None;
                 Aes.Mode = CipherMode.CBC;
-                if (KeyOffset == 0 && Key.Length == 32 && IVOffset == 0 && IV.Length == 16)
+                if (KeyOffset == 0 && Key.Length == AES_KEY_BYTES && IVOffset == 0 && IV.Length == AES_BLOCK_BYTES)
                 {
                     Aes.Key = Key;
                     Aes.IV = IV;
@@ -1210,11 +1201,11 @@ namespace DALTALIX.SecureImpl
                 }
                 else
                 {
-                    byte[] KeyBuf = new byte[32];
-                    Array.Copy(Key, KeyOffset, KeyBuf, 0, 32);
+                    byte[] KeyBuf = new byte[AES_KEY_BYTES];
+                    Array.Copy(Key, KeyOffset, KeyBuf, 0, AES_KEY_BYTES);
                     Aes.Key = KeyBuf;
-                    byte[] IVBuf = new byte[16];
-                    Array.Copy(IV, IVOffset, IVBuf, 0, 16);
+                    byte[] IVBuf = new byte[AES_BLOCK_BYTES];
+                    Array.Copy(IV, IVOffset, IVBuf, 0, AES_BLOCK_BYTES);
                     Aes.IV = IVBuf;
                     if (Decrypt)
                     {
@@ -1264,8 +1255,8 @@ namespace DALTALIX.SecureImpl
                 byte[] KeyBuf = new byte[AES_KEY_BYTES];
                 Array.Copy(KeyAndDataBlock.KeyAndDataBlockData, KeyBuf, AES_KEY_BYTES);
                 Params.FillBlockAes.Key = KeyBuf;
-                byte[] IVBuf = new byte[AES128_KEY_BYTES];
-                Array.Copy(KeyAndDataBlock.KeyAndDataBlockData, AES_KEY_BYTES, IVBuf, 0, AES128_KEY_BYTES);
+                byte[] IVBuf = new byte[AES_BLOCK_BYTES];
+                Array.Copy(KeyAndDataBlock.KeyAndDataBlockData, AES_KEY_BYTES, IVBuf, 0, AES_BLOCK_BYTES);
                 Params.FillBlockAesEncryptor = Params.FillBlockAes.CreateEncryptor(KeyBuf, IVBuf);
                 Params.FillBlockAes.IV = IVBuf;
                 Array.Clear(Params.FillBlockBuffer, 0, FILL_BLOCK_STORED_BUF_SIZE);
@@ -1357,7 +1348,7 @@ namespace DALTALIX.SecureImpl
                 Temp[CompressedSize + 4] = (byte)((Adler >> 8) & 0xFF);
                 Temp[CompressedSize + 5] = (byte)(Adler & 0xFF);
 
-                CompressedSize += 6; // SAdd signature size and Adler32 signature size
+                CompressedSize += 6; // Add signature size and Adler32 signature size
             }
             catch (Exception e)
             {
@@ -1387,8 +1378,8 @@ namespace DALTALIX.SecureImpl
             CompressedSize += SHA1_HASH_BYTES;
 
             // Encrypt the buffer, and insert the count of extra bytes at the end of the buffer.
-            int ExtraBytes = CompressedSize % 16;
-            int EncryptSize = CompressedSize + (16 - ExtraBytes);
+            int ExtraBytes = CompressedSize % AES_BLOCK_BYTES;
+            int EncryptSize = CompressedSize + (AES_BLOCK_BYTES - ExtraBytes);
             Array.Clear(Temp, CompressedSize, EncryptSize - CompressedSize);
             Temp[EncryptSize - 1] = (byte)ExtraBytes;
 
@@ -1435,8 +1426,7 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Encrypted = CompressAndEncryptBlock(Key, ClearText);
-            return Encrypted;
+            return CompressAndEncryptBlock(Key, ClearText);
         }
 
         private static byte[] MakeKeyAndEncryptDataB(string Password, byte[] ClearText)
@@ -1446,8 +1436,7 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Encrypted = CompressAndEncryptBlock(Key, ClearText);
-            return Encrypted;
+            return CompressAndEncryptBlock(Key, ClearText);
         }
 
         private static int DecryptedFSize(int EncSize, int DecPadding)
@@ -1483,22 +1472,22 @@ namespace DALTALIX.SecureImpl
                     }
                 }
             }
-            int Certificate = DecSize;
-            int Padding = DecryptedBuf[Certificate - 1];
+            int DataEnd = DecSize;
+            int Padding = DecryptedBuf[DataEnd - 1];
             if (Padding > AES_BLOCK_BYTES)
             {
                 LastError = STATUS_BAD_PADDING;
                 Service.Log.Info(Log.LogCat.Secure, eSensitivity.privateEvent, "DecryptAndDecompressBlock: invalid decrypted buffer");
                 return null;
             }
-            Certificate = DecryptedFSize(IVAndCipherText.Length, Padding);
+            DataEnd = DecryptedFSize(IVAndCipherText.Length, Padding);
             // Length is byte-swapped in the output buffer.
-            Certificate -= SHA1_HASH_BYTES;
-            int CipherLen = DecryptedBuf[Certificate - 1];
-            CipherLen += DecryptedBuf[Certificate - 2] << 8;
-            CipherLen += DecryptedBuf[Certificate - 3] << 16;
-            CipherLen += DecryptedBuf[Certificate - 4] << 24;
-            byte[] HashBuffer = HashBuf(DecryptedBuf, 0, Certificate);
+            DataEnd -= SHA1_HASH_BYTES;
+            int ClearLen = DecryptedBuf[DataEnd - 1];
+            ClearLen += DecryptedBuf[DataEnd - 2] << 8;
+            ClearLen += DecryptedBuf[DataEnd - 3] << 16;
+            ClearLen += DecryptedBuf[DataEnd - 4] << 24;
+            byte[] HashBuffer = HashBuf(DecryptedBuf, 0, DataEnd);
             if (HashBuffer == null)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "DecryptAndDecompressBlock: hash computation failed");
@@ -1507,7 +1496,7 @@ namespace DALTALIX.SecureImpl
             int n = 0;
             foreach (byte Byte in HashBuffer)
             {
-                if (Byte != DecryptedBuf[Certificate + n])
+                if (Byte != DecryptedBuf[DataEnd + n])
                 {
                     LastError = STATUS_HASH_MISMATCH;
                     Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, "DecryptAndDecompressBlock: hash mismatch");
@@ -1515,9 +1504,9 @@ namespace DALTALIX.SecureImpl
                 }
                 n++;
             }
-            Certificate -= 4;
+            DataEnd -= 4;
 
-            byte[] CipherText = new byte[CipherLen];
+            byte[] ClearText = new byte[ClearLen];
             try
             {
                 // Check the buffer for a compression signature.
@@ -1528,25 +1517,25 @@ namespace DALTALIX.SecureImpl
                     LastError = STATUS_UNCOMPRESS_FAILED;
                     return null;
                 }
-                MemoryStream CompressMemStm = new MemoryStream(DecryptedBuf, 2, Certificate - 6);
+                MemoryStream CompressMemStm = new MemoryStream(DecryptedBuf, 2, DataEnd - 6);
                 DeflateStream Infl = new DeflateStream(CompressMemStm, CompressionMode.Decompress);
 
                 // Decompress the data block (ignore of the CLen off the stream if
                 // the compression library has problems, since the buffer was hashed
                 // and the hash matches.
                 CompressMemStm.Position = 0;
-                n = Infl.Read(CipherText, 0, CipherLen);
+                n = Infl.Read(ClearText, 0, ClearLen);
                 Infl.Close();
 
                 // Collect the Adler32 CRC from the bottom of the buffer
-                UInt32 OrigAdler = (UInt32)((DecryptedBuf[Certificate - 4] << 24) |
-                        (DecryptedBuf[Certificate - 3] << 16) |
-                        (DecryptedBuf[Certificate - 2] << 8) |
-                        DecryptedBuf[Certificate - 1]);
+                UInt32 OrigAdler = (UInt32)((DecryptedBuf[DataEnd - 4] << 24) |
+                        (DecryptedBuf[DataEnd - 3] << 16) |
+                        (DecryptedBuf[DataEnd - 2] << 8) |
+                        DecryptedBuf[DataEnd - 1]);
                 // Compute the CRC value for the uncompressed data block (avoid
                 // possible library problems and make sure the CRC matches the
                 // encrypted txt).
-                UInt32 UncompressedAdler = Adler32(CipherText);
+                UInt32 UncompressedAdler = Adler32(ClearText);
                 if (OrigAdler != UncompressedAdler)
                 {
                     LastError = STATUS_UNCOMPRESS_FAILED;
@@ -1561,7 +1550,7 @@ namespace DALTALIX.SecureImpl
                 return null;
             }
 
-            return CipherText;
+            return ClearText;
         }
 
         private static byte[] MakeKeyAndDecryptData(string Password, byte[] CipherText)
@@ -1571,8 +1560,7 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Decrypted = DecryptAndDecompressBlock(Key, CipherText);
-            return Decrypted;
+            return DecryptAndDecompressBlock(Key, CipherText);
         }
 
         private static byte[] MakeKeyAndDecryptDataB(string Password, byte[] CipherText)
@@ -1582,20 +1570,19 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Decrypted = DecryptAndDecompressBlock(Key, CipherText);
-            return Decrypted;
+            return DecryptAndDecompressBlock(Key, CipherText);
         }
 
         public UInt32 AESEncryption(byte[] Key, byte[] IV, byte[] ClearText, out byte[] CipherText)
         {
             int Extra = ClearText.Length % AES_BLOCK_BYTES;
-            int Extra2 = AES_BLOCK_BYTES - Extra;
-            int Len = ClearText.Length + Extra2;
+            int PadLen = AES_BLOCK_BYTES - Extra;
+            int Len = ClearText.Length + PadLen;
             byte[] Input = new byte[Len];
             Array.Copy(ClearText, Input, ClearText.Length);
-            for (int n = 0; n < Extra2; n++)
+            for (int n = 0; n < PadLen; n++)
             {
-                Input[ClearText.Length + n] = (byte)Extra2;
+                Input[ClearText.Length + n] = (byte)PadLen;
             }
 
             using (RijndaelManaged Aes = new RijndaelManaged())
@@ -2125,8 +2112,7 @@ namespace DALTALIX.SecureImpl
             try
             {
                 Encoding Enc = new UnicodeEncoding();
-                string Text = System.IO.File.ReadAllText(File, Enc);
-                return Text;
+                return System.IO.File.ReadAllText(File, Enc);
             }
             catch (Exception e)
             {
@@ -2140,8 +2126,7 @@ namespace DALTALIX.SecureImpl
          {
              try
              {
-                 byte[] Text = System.IO.File.ReadAllBytes(File);
-                 return Text;
+                 return System.IO.File.ReadAllBytes(File);
              }
              catch (Exception e)
              {
@@ -2454,14 +2439,14 @@ namespace DALTALIX.SecureImpl
             try
             {
                 // Combine byte pair into word
-                ushort TagAndLengthByte = Reader.ReadUInt16();
-                if ((TagAndLengthByte & 0xFF) != (int)ValidType)
+                ushort TagAndLength = Reader.ReadUInt16();
+                if ((TagAndLength & 0xFF) != (int)ValidType)
                 {
                     LastError = STATUS_RSA_PARAM_FAILED;
                     return -1;
                 }
                 // The length is in the second byte
-                int Length = TagAndLengthByte = (ushort)((TagAndLengthByte >> 8));
+                int Length = TagAndLength >> 8;
                 if (Length > 130)
                 {
                     LastError = STATUS_RSA_PARAM_FAILED;
@@ -2531,8 +2516,7 @@ namespace DALTALIX.SecureImpl
                     return false;
                 }
                 byte B = Reader.ReadByte();
-                byte[] OidBytes = new byte[13];
-                OidBytes = ReadTagAndBytes(Reader, DerType.DER_SEQUENCE);
+                byte[] OidBytes = ReadTagAndBytes(Reader, DerType.DER_SEQUENCE);
                 if (OidBytes == null)
                 {
                     LastError = STATUS_RSA_KEY_FORMAT_ERROR;
@@ -2641,8 +2625,7 @@ namespace DALTALIX.SecureImpl
                 {
                     return false;
                 }
-                byte[] OidBytes = new byte[13];
-                OidBytes = ReadTagAndBytes(Reader, DerType.DER_SEQUENCE);
+                byte[] OidBytes = ReadTagAndBytes(Reader, DerType.DER_SEQUENCE);
                 if (OidBytes == null)
                 {
                     return false;
