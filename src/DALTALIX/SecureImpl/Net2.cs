@@ -2762,8 +2762,7 @@ namespace DALTALIX.SecureImpl
             {
                 return false;
             }
-            bool Result = RsaVerifyStreamWithMemKey(Hex8PublicKey, Message, Hex8Signature);
-            return Result;
+            return RsaVerifyStreamWithMemKey(Hex8PublicKey, Message, Hex8Signature);
         }
 
         private static bool RsaVerifyFile(string PublicKeyFile, string MessageFile, string SignatureFile)
@@ -2778,8 +2777,7 @@ namespace DALTALIX.SecureImpl
             {
                 return false;
             }
-            bool Result = RsaVerifyStream(PublicKeyFile, Message, Signature);
-            return Result;
+            return RsaVerifyStream(PublicKeyFile, Message, Signature);
         }
 
         public UInt32 VerifyRSAFileSignature(string PublicKeyFile, string FileToVerify, string SignatureFile)
@@ -2803,15 +2801,15 @@ namespace DALTALIX.SecureImpl
             byte[] PrivateKey;
             if (KeyIsEncrypted)
             {
-                byte[] HexEncryptedPrivateKey = Hex8ToBinary(Hex8PrivateKey);
-                byte[] Encrypted = MakeKeyAndDecryptData(InternalEncryptionPassword, HexEncryptedPrivateKey);
-                if (Encrypted == null)
+                byte[] EncryptedPrivateKey = Hex8ToBinary(Hex8PrivateKey);
+                byte[] DecryptedHex8Key = MakeKeyAndDecryptData(InternalEncryptionPassword, EncryptedPrivateKey);
+                if (DecryptedHex8Key == null)
                 {
                     Service.Log.Error(Log.LogCat.Secure, eSensitivity.privateEvent, string.Format(
                         "RsaSignStreamWithMemKey: MakeKeyAndDecryptData failed with status = 0x{0:X08}", LastError));
                     return null;
                 }
-                PrivateKey = Hex8ToBinary(Encrypted);
+                PrivateKey = Hex8ToBinary(DecryptedHex8Key);
                 if (PrivateKey == null)
                 {
                     Service.Log.Warning(Log.LogCat.Secure, eSensitivity.privateEvent, string.Format(
@@ -2835,8 +2833,7 @@ namespace DALTALIX.SecureImpl
                         return null;
                     }
                     byte[] Signature = Provider.SignData(Message, new System.Security.Cryptography.SHA1CryptoServiceProvider());
-                    byte[] Hex8Signature = BinaryToHex8(Signature);
-                    return Hex8Signature;
+                    return BinaryToHex8(Signature);
                 }
             }
             catch (Exception e)
@@ -2854,8 +2851,7 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Hex8Signature = RsaSignStreamWithMemKey(Hex8PrivateKey, Message, false);
-            return Hex8Signature;
+            return RsaSignStreamWithMemKey(Hex8PrivateKey, Message, false);
         }
 
         private static byte[] RSASignStream(string PrivateKeyFile, byte[] Message)
@@ -2865,8 +2861,7 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] Hex8Signature = RsaSignStreamWithMemKey(Hex8PrivateKey, Message, false);
-            return Hex8Signature;
+            return RsaSignStreamWithMemKey(Hex8PrivateKey, Message, false);
         }
 
         private static bool RsaSignFile(string PrivateKeyFile, string MessageFile, string SignatureFile)
@@ -2898,8 +2893,7 @@ namespace DALTALIX.SecureImpl
             {
                 return false;
             }
-            bool Result = Write8BitStringToFile(SignatureFile, Signature);
-            return Result;
+            return Write8BitStringToFile(SignatureFile, Signature);
         }
 
         public UInt32 CreateRSAFileSignature(string PrivateKeyFile, string FileToSign, string SignatureFile)
@@ -2945,8 +2939,7 @@ namespace DALTALIX.SecureImpl
                     {
                         return null;
                     }
-                    byte[] CipherText = Provider.Encrypt(ClearText, true);
-                    return CipherText;
+                    return Provider.Encrypt(ClearText, true);
                 }
             }
             catch (Exception e)
@@ -2964,34 +2957,32 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] EncryptedStream = RsaEncryptStreamInMemory(Text, ClearText);
-            return EncryptedStream;
+            return RsaEncryptStreamInMemory(Text, ClearText);
         }
 
         private static byte[] RsaDecryptStreamInMemory(byte[] EncryptedHexPrivateKey, byte[] CipherText)
         {
-            byte[] HexPrivateKey = Hex8ToBinary(EncryptedHexPrivateKey);
-            if (HexPrivateKey == null)
+            byte[] EncryptedPrivateKey = Hex8ToBinary(EncryptedHexPrivateKey);
+            if (EncryptedPrivateKey == null)
             {
                 return null;
             }
-            byte[] PrivateKey = MakeKeyAndDecryptData(InternalEncryptionPassword, HexPrivateKey);
-            if (PrivateKey == null)
+            byte[] Hex8PrivateKey = MakeKeyAndDecryptData(InternalEncryptionPassword, EncryptedPrivateKey);
+            if (Hex8PrivateKey == null)
             {
                 return null;
             }
-            byte[] BinaryPrivateKey = Hex8ToBinary(PrivateKey);
+            byte[] PrivateKey = Hex8ToBinary(Hex8PrivateKey);
             try
             {
                 using (System.Security.Cryptography.RSACryptoServiceProvider Provider =
                     new System.Security.Cryptography.RSACryptoServiceProvider(2048))
                 {
-                    if (!SetRsaKey(Provider, true, BinaryPrivateKey))
+                    if (!SetRsaKey(Provider, true, PrivateKey))
                     {
                         return null;
                     }
-                    byte[] ClearText = Provider.Decrypt(CipherText, true);
-                    return ClearText;
+                    return Provider.Decrypt(CipherText, true);
                 }
             }
             catch (Exception e)
@@ -3019,14 +3010,13 @@ namespace DALTALIX.SecureImpl
             {
                 return null;
             }
-            byte[] ClearStream = RsaDecryptHexStreamInMemory(EncryptedHexPrivateKey, Hex8CipherText);
-            return ClearStream;
+            return RsaDecryptHexStreamInMemory(EncryptedHexPrivateKey, Hex8CipherText);
         }
 
         public UInt32 EncryptWithPublicKey(string Hex16PublicKey, byte[] ClearData, out byte[] CipherText)
         {
-            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent, String.Format(
-                "Begin EncryptWithPublicKey(...)"));
+            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent,
+                "Begin EncryptWithPublicKey(...)");
             byte[] AesKey = GenerateAES256Key();
             if (AesKey == null)
             {
@@ -3036,8 +3026,8 @@ namespace DALTALIX.SecureImpl
                 return LastError;
             }
             byte[] HexPublicKey = GetLowBytesFromUnicodeString(Hex16PublicKey);
-            byte[] HexCipherAesKey = RsaEncryptStreamInMemory(HexPublicKey, AesKey);
-            if (HexCipherAesKey == null)
+            byte[] CipherAesKey = RsaEncryptStreamInMemory(HexPublicKey, AesKey);
+            if (CipherAesKey == null)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, string.Format(
                     "EncryptWithPublicKey: RsaEncryptStreamInMemory failed with status = 0x{0:X08}", LastError));
@@ -3054,35 +3044,35 @@ namespace DALTALIX.SecureImpl
                 return LastError;
             }
 
-            int BlockSize1 = HexCipherAesKey.Length;
-            int BlockSize = EncryptedBlock.Length;
+            int KeySize = CipherAesKey.Length;
+            int DataSize = EncryptedBlock.Length;
 
-            CipherText = new byte[16 + BlockSize1 + BlockSize];
+            CipherText = new byte[16 + KeySize + DataSize];
 
             Array.Copy(RSA_CRYPT_VERSION_1_BYTES, 0, CipherText, 0, 4);
 
-            Array.Copy(Int32ToBytes(BlockSize1), 0, CipherText, 4, 4);
+            Array.Copy(Int32ToBytes(KeySize), 0, CipherText, 4, 4);
 
-            Array.Copy(Int32ToBytes(BlockSize), 0, CipherText, 8, 4);
+            Array.Copy(Int32ToBytes(DataSize), 0, CipherText, 8, 4);
 
-            Array.Copy(HexCipherAesKey, 0, CipherText, 16, BlockSize1);
+            Array.Copy(CipherAesKey, 0, CipherText, 16, KeySize);
 
-            Array.Copy(EncryptedBlock, 0, CipherText, 16 + BlockSize1, BlockSize);
+            Array.Copy(EncryptedBlock, 0, CipherText, 16 + KeySize, DataSize);
             return DALTALIXStatus.ZESM_STATUS_OK;
         }
 
         public UInt32 EncryptStringWithPublicKey(string Hex16PublicKey, string ClearTextString, out byte[] CipherText)
         {
-            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent, String.Format(
-                "Begin EncryptStringWithPublicKey(...)"));
+            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent,
+                "Begin EncryptStringWithPublicKey(...)");
             byte[] ClearText = GetUnicodeBytePairs(ClearTextString, false);
             return EncryptWithPublicKey(Hex16PublicKey, ClearText, out CipherText);
         }
 
         public UInt32 DecryptWithPrivateKey(string Hex16PrivateKey, byte[] CipherText, out byte[] ClearText)
         {
-            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent, String.Format(
-                "Begin DecryptWithPrivateKey(...)"));
+            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent,
+                "Begin DecryptWithPrivateKey(...)");
             if (CipherText.Length < 16)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, "DecryptWithPrivateKey: bad encrypted data stream header");
@@ -3100,9 +3090,9 @@ namespace DALTALIX.SecureImpl
             }
 
             byte[] HexPrivateKey = GetLowBytesFromUnicodeString(Hex16PrivateKey);
-            byte[] HexCipherAesKey = new byte[KeyCount];
-            Array.Copy(CipherText, 16, HexCipherAesKey, 0, KeyCount);
-            byte[] AesKey = RsaDecryptStreamInMemory(HexPrivateKey, HexCipherAesKey);
+            byte[] CipherAesKey = new byte[KeyCount];
+            Array.Copy(CipherText, 16, CipherAesKey, 0, KeyCount);
+            byte[] AesKey = RsaDecryptStreamInMemory(HexPrivateKey, CipherAesKey);
             if (AesKey == null)
             {
                 Service.Log.Error(Log.LogCat.Secure, eSensitivity.publicEvent, string.Format(
@@ -3110,9 +3100,9 @@ namespace DALTALIX.SecureImpl
                 ClearText = null;
                 return LastError;
             }
-            byte[] Data1 = new byte[DataCount];
-            Array.Copy(CipherText, 16 + KeyCount, Data1, 0, DataCount);
-            ClearText = DecryptAndDecompressBlock(AesKey, Data1);
+            byte[] EncryptedData = new byte[DataCount];
+            Array.Copy(CipherText, 16 + KeyCount, EncryptedData, 0, DataCount);
+            ClearText = DecryptAndDecompressBlock(AesKey, EncryptedData);
             if (ClearText == null)
             {
                 return LastError;
@@ -3122,8 +3112,8 @@ namespace DALTALIX.SecureImpl
 
         public UInt32 DecryptStringWithPrivateKey(string Hex16PrivateKey, byte[] CipherText, out string ClearTextString)
         {
-            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent, String.Format(
-                "Begin DecryptStringWithPrivateKey(...)"));
+            Service.Log.Debug(Log.LogCat.Secure, eSensitivity.publicEvent,
+                "Begin DecryptStringWithPrivateKey(...)");
             byte[] ClearText;
             UInt32 stat = DecryptWithPrivateKey(Hex16PrivateKey, CipherText, out ClearText);
             if (stat != DALTALIXStatus.ZESM_STATUS_OK)
@@ -3506,14 +3496,14 @@ namespace DALTALIX.SecureImpl
 
                 // Keep the lowest bit clear for use-standard-password
 
-                int Count = System.Environment.TickCount;
-                byte[] Byte = new byte[1];
-                Byte[0] = (byte)(Count << 1);
+                int Ticks = System.Environment.TickCount;
+                byte[] Flags = new byte[1];
+                Flags[0] = (byte)(Ticks << 1);
                 if (WrapPassword)
                 {
-                    Byte[0] |= 0x01;
+                    Flags[0] |= 0x01;
                 }
-                DestinationWriter.Write(Byte);
+                DestinationWriter.Write(Flags);
                 if (WrapPassword)
                 {
                     DestinationWriter.Write(Int32ToBytes(EncryptedKey.Length));
@@ -3716,8 +3706,7 @@ namespace DALTALIX.SecureImpl
                 }
                 else
                 {
-                    System.Text.Encoding Enc = System.Text.Encoding.ASCII;
-                    Text = Enc.GetString(Unicode);
+                    Text = System.Text.Encoding.ASCII.GetString(Unicode);
                 }
             }
             return DALTALIXStatus.ZESM_STATUS_OK;
@@ -3808,10 +3797,10 @@ namespace DALTALIX.SecureImpl
 
                 while (true)
                 {
-                    byte Byte;
+                    byte Flags;
                     try
                     {
-                        Byte = InputStream.ReadByte();
+                        Flags = InputStream.ReadByte();
                     }
                     catch (Exception e1)
                     {
@@ -3826,7 +3815,7 @@ namespace DALTALIX.SecureImpl
                     }
 
                     First = false;
-                    if ((Byte & 1) != 0)
+                    if ((Flags & 1) != 0)
                     {
                         int EncryptedLen = InputStream.ReadInt32();
                         if (EncryptedLen > DIAG_FILE_WRAPPED_KEY_SIZE)
@@ -3850,8 +3839,8 @@ namespace DALTALIX.SecureImpl
                         Password = MakeUnicodeStringFromBytePairs(Clear, 0, true);
                     }
 
-                    int EncryptedLen1 = InputStream.ReadInt32();
-                    if (EncryptedLen1 == 0)
+                    int BlockLen = InputStream.ReadInt32();
+                    if (BlockLen == 0)
                     {
                         OutputStream.Close();
                         InputStream.Close();
@@ -3859,9 +3848,9 @@ namespace DALTALIX.SecureImpl
                         return STATUS_DIAG_READ_FAILED;
                     }
 
-                    byte[] EData = InputStream.ReadBytes(EncryptedLen1);
-                    byte[] Clear1 = MakeKeyAndDecryptData(Password, EData);
-                    if (Clear1 == null)
+                    byte[] EncryptedBlock = InputStream.ReadBytes(BlockLen);
+                    byte[] ClearBlock = MakeKeyAndDecryptData(Password, EncryptedBlock);
+                    if (ClearBlock == null)
                     {
                         OutputStream.Close();
                         InputStream.Close();
@@ -3869,7 +3858,7 @@ namespace DALTALIX.SecureImpl
                         return LastError;
                     }
 
-                    OutputStream.Write(Clear1);
+                    OutputStream.Write(ClearBlock);
                 }
                 OutputStream.Close();
                 InputStream.Close();
@@ -4006,15 +3995,15 @@ namespace DALTALIX.SecureImpl
                 m_Int[0] = 0;
             }
 
-            public UnsignedVariablePrecisionInteger(byte[] Array)
+            public UnsignedVariablePrecisionInteger(byte[] Bytes)
             {
-                m_Int = Array;
+                m_Int = Bytes;
             }
 
-            public UnsignedVariablePrecisionInteger(byte[] Array, int Pos, int Len)
+            public UnsignedVariablePrecisionInteger(byte[] Bytes, int Pos, int Len)
             {
                 m_Int = new byte[Len];
-                System.Array.Copy(Array, Pos, m_Int, 0, Len);
+                Array.Copy(Bytes, Pos, m_Int, 0, Len);
             }
 
             public static UnsignedVariablePrecisionInteger operator --(UnsignedVariablePrecisionInteger Operand)
@@ -4065,9 +4054,9 @@ namespace DALTALIX.SecureImpl
                 return m_Int;
             }
 
-            public void Encode(byte[] Array, int Pos)
+            public void Encode(byte[] Bytes, int Pos)
             {
-                System.Array.Copy(m_Int, 0, Array, Pos, m_Int.Length);
+                Array.Copy(m_Int, 0, Bytes, Pos, m_Int.Length);
             }
 
             public void CopyTo(UnsignedVariablePrecisionInteger Right)
