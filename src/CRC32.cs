@@ -66,13 +66,11 @@ class CRC32
             // Trace around segment ending at 262144
             uint intermediate=0x3F000;
             if((Length > 1048576) && (i >= intermediate) && (i <= (intermediate+0x1000)) ) {
-                string traceStr = "0x" + String.Format("{0:X06}", i) +": "+ String.Format("{0:X08}", b);
-                System.Console.WriteLine(traceStr);
+                System.Console.WriteLine("0x" + String.Format("{0:X06}", i) +": "+ String.Format("{0:X08}", b));
             }
 
             // Main calculation
-            uint t = BitConverter.ToUInt32(Data,i);
-            b ^= t;
+            b ^= BitConverter.ToUInt32(Data,i);
 
         }
         return ~b;

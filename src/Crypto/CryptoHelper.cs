@@ -17,8 +17,7 @@ namespace Crypto
             string Unicode = "";
             foreach (byte b in Bytes)
             {
-                char c = (char)b;
-                Unicode = Unicode + c;
+                Unicode = Unicode + (char)b;
             }
 
             return Unicode;
@@ -67,8 +66,7 @@ namespace Crypto
 			RijndaelManaged Aes = new RijndaelManaged();
 			ICryptoTransform t = SetAES256CbcPkcs7KeyAndIV(Aes, false, Key, IV);
 			// PKCS7 always adds padding, so 20 input bytes give 32 output bytes and 32 give 48.
-			byte[] Dest = t.TransformFinalBlock(Source, 0, Source.Length);
-			return Dest;
+			return t.TransformFinalBlock(Source, 0, Source.Length);
 		}
 
 		/// <summary>
@@ -85,8 +83,7 @@ namespace Crypto
 			ICryptoTransform t = SetAES256CbcPkcs7KeyAndIV(Aes, true, Key, IV);
 			// Len must be a multiple of 16 and the padding must be valid, otherwise
 			// TransformFinalBlock throws CryptographicException.
-			byte[] Dest = t.TransformFinalBlock(Source, Offset, Len);
-			return Dest;
+			return t.TransformFinalBlock(Source, Offset, Len);
 		}
 
 		private static byte[] Hash(byte[] Buffer)

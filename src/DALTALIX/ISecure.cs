@@ -1,3 +1,5 @@
+using System;
+
 namespace DALTALIX
 {
 	/// <summary>
@@ -78,7 +80,7 @@ namespace DALTALIX
 		/// <param name="Handle">Handle used to identify streaming hash</param>
 		/// <param name="Context">Internal pointer to internal gutted hash algorithm used in streaming hashes.</param>
 		/// <returns>NERR_Success or error status when failure occurs. </returns>
-		uint InitHash(uint HashType, out nint Handle, out nint Context);
+		uint InitHash(uint HashType, out IntPtr Handle, out IntPtr Context);
 		
 		/// <summary>
 		/// This API only calculates the SHA1 or SHA256 hash of a buffer containing data, using a specified Handle and Context.
@@ -87,7 +89,7 @@ namespace DALTALIX
 		/// <param name="Context">Internal context pointer</param>
 		/// <param name="Data">Data buffer to add to Hash.</param>
 		/// <returns>NERR_Success or error status when failure occurs.</returns>
-		uint UpdateHash(nint Handle, nint Context, byte[] Data);
+		uint UpdateHash(IntPtr Handle, IntPtr Context, byte[] Data);
 		
 		/// <summary>
 		/// Finalizes a Hash in the streaming mode.
@@ -96,7 +98,7 @@ namespace DALTALIX
 		/// <param name="Context">Internal context pointer</param>
 		/// <param name="Hash">Resulting hash</param>
 		/// <returns>NERR_Success or error status when failure occurs.</returns>
-		uint FinalizeHash(nint Handle, nint Context, out byte[] Hash);
+		uint FinalizeHash(IntPtr Handle, IntPtr Context, out byte[] Hash);
 		
 		/// <summary>
 		/// Create an RSA public/private keypair.

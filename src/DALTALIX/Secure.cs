@@ -236,12 +236,12 @@ namespace DALTALIX
 		/// Updates a running hash computation.
 		/// </summary>
 		public static uint UpdateHash(
-            IntPtr Hash,
+            IntPtr Handle,
             IntPtr Context,
             byte[] Data)
         {
             Validate();
-            return secureInterface.UpdateHash(Hash, Context, Data);
+            return secureInterface.UpdateHash(Handle, Context, Data);
         }
 
 		/// <summary>
@@ -735,8 +735,7 @@ namespace DALTALIX
             {
                 // Encoding.Unicode writes UTF-16 little-endian without a BOM, so the reader must
                 // decode the bytes the same way.
-                Encoding unicode = Encoding.Unicode;
-                byte[] unicodeBytes = unicode.GetBytes(Text);
+                byte[] unicodeBytes = Encoding.Unicode.GetBytes(Text);
                 return WriteEncrypted(FirstBlock, Password, WrapPassword, DestFileName, PublicKey, unicodeBytes);
             }
 
@@ -792,8 +791,7 @@ namespace DALTALIX
 			/// </summary>
 			public static uint WriteUTF8WithPublicKey(string File, string Text)
             {
-                UTF8Encoding utf8 = new UTF8Encoding();
-                byte[] encodedBytes = utf8.GetBytes(Text);
+                byte[] encodedBytes = new UTF8Encoding().GetBytes(Text);
                 return WriteWithPublicKey(File, encodedBytes);
             }
 
